@@ -72,6 +72,38 @@ namespace ActiveReports_Designer.Views
         private LayerList layerList;
         #endregion
 
+        /// <summary>
+        /// Creates the designer form and joins its toolbox, strips and designer
+        /// </summary>
+        public DesignerForm()
+        {
+            InitializeComponent();
+            m_regForm = new regFORM();
+            LoadResources();
+
+            reportDesigner.LayoutChanged += new EventHandler<LayoutChangedArgs>(this.OnLayoutChanged);
+            this.FormClosing += new FormClosingEventHandler(this.DesignerForm_FormClosing);
+            LoadTools(reportToolbox);
+            reportDesigner_New(this, EventArgs.Empty);
+
+            OverrideMenuItems();
+            OverrideFileItems();
+            // RF1 anchors the recent files list that reportDesigner_File builds above Exit.
+            var menu = menuStrip.Items[0] as ToolStripDropDownItem;
+            menu.DropDownItems.Add(new ToolStripSeparator() { Name = "RF1" });
+            menu.DropDownItems.Add(new ToolStripMenuItem(m_exit, null, new System.EventHandler(this.OnExit)));
+
+            mcamStrip = new ToolStrip(
+                CreateToolStripButton(m_preview, imageList.Images["Preview.ico"], new System.EventHandler(this.OnPreview), m_preview),
+                CreateToolStripButton(m_settings, imageList.Images["Settings.ico"], new System.EventHandler(this.OnSettings), m_settings),
+                CreateToolStripButton(m_help, imageList.Images["Help.ico"], new System.EventHandler(this.OnHelp), m_help),
+                CreateToolStripButton(m_about, imageList.Images["App.ico"], new System.EventHandler(this.OnAbout), m_about));
+            AppendToolStrip(0, menuStrip);
+            AppendToolStrips(1, new ToolStrip[] { fileStrip, mcamStrip });
+            // Mono sizes the strip panel for its first row only, so room is made for the second.
+            toolStripContainer.TopToolStripPanel.MinimumSize = new Size(0, menuStrip.Height + fileStrip.Height);
+        }
+
         #region Windows Form Designer generated code
 
         private void InitializeComponent()
@@ -1114,6 +1146,7 @@ namespace ActiveReports_Designer.Views
                         FileNotFound(reportFilename);
                         return;
                     }
+                    filename = tempName;
 
                     reportDesigner.LoadReport(new FileInfo(filename));
                     m_folder = Path.GetDirectoryName(filename);
