@@ -64,14 +64,15 @@ namespace ActiveReports_Designer
         }
 
         /// <summary>
-        /// Gets the stored reports directory, else Reports in the user's documents folder
+        /// Gets the stored reports directory, else Reports in the user's documents folder, and
+        /// creates it when missing
         /// </summary>
         /// <returns></returns>
         public String GetReportsDirectory()
         {
             String documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(m_key))
-                return (String)key.GetValue("ReportsDirectory", Path.Combine(documents, "Reports"));
+                return Directory.CreateDirectory((String)key.GetValue("ReportsDirectory", Path.Combine(documents, "Reports"))).FullName;
         }
 
         public String GetLastPath()
