@@ -36,6 +36,7 @@ namespace GrapeCity.ActiveReports.Design
     {
         private readonly TextBox layoutBox = new TextBox { Multiline = true, AcceptsTab = true, WordWrap = false, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill };
         private readonly Label errorLabel = new Label { AutoSize = true, ForeColor = Color.Red, Dock = DockStyle.Bottom };
+        private readonly DesignerSettings settings = new DesignerSettings();
         private bool loading;
 
         public Designer()
@@ -48,12 +49,12 @@ namespace GrapeCity.ActiveReports.Design
 
         public event EventHandler<LayoutChangedArgs> LayoutChanged;
 
-        [Category("Designer")] public bool EnablePreview { get; set; }
-        [Category("Designer")] public int PreviewPages { get; set; }
-        [Category("Designer")] public bool PromptUser { get; set; }
-        [Category("Designer")] public bool ReportTabsVisible { get; set; }
-        [Category("Designer")] public bool ShowDataSourceIcon { get; set; }
-        [Category("Designer")] public bool LockControls { get { return layoutBox.ReadOnly; } set { layoutBox.ReadOnly = value; } }
+        public bool EnablePreview { get { return settings.EnablePreview; } set { settings.EnablePreview = value; } }
+        public int PreviewPages { get { return settings.PreviewPages; } set { settings.PreviewPages = value; } }
+        public bool PromptUser { get { return settings.PromptUser; } set { settings.PromptUser = value; } }
+        public bool ReportTabsVisible { get { return settings.ReportTabsVisible; } set { settings.ReportTabsVisible = value; } }
+        public bool ShowDataSourceIcon { get { return settings.ShowDataSourceIcon; } set { settings.ShowDataSourceIcon = value; } }
+        public bool LockControls { get { return settings.LockControls; } set { settings.LockControls = layoutBox.ReadOnly = value; } }
         public bool IsDirty { get; set; }
         public PropertyGrid PropertyGrid { get; set; }
         public Toolbox.Toolbox Toolbox { get; set; }
@@ -88,8 +89,9 @@ namespace GrapeCity.ActiveReports.Design
         {
             using (var dialog = new Form { Text = "Options", StartPosition = FormStartPosition.CenterParent })
             {
-                dialog.Controls.Add(new PropertyGrid { SelectedObject = this, BrowsableAttributes = new AttributeCollection(new CategoryAttribute("Designer")), Dock = DockStyle.Fill });
+                dialog.Controls.Add(new PropertyGrid { SelectedObject = settings, Dock = DockStyle.Fill });
                 dialog.ShowDialog(this);
+                layoutBox.ReadOnly = settings.LockControls;
             }
         }
 
@@ -137,6 +139,19 @@ namespace GrapeCity.ActiveReports.Design
                 errorLabel.Text = ex.Message;
             }
         }
+    }
+
+    /// <summary>
+    /// The designer's own settings, which its options dialog shows
+    /// </summary>
+    internal class DesignerSettings
+    {
+        public bool EnablePreview { get; set; }
+        public bool LockControls { get; set; }
+        public int PreviewPages { get; set; }
+        public bool PromptUser { get; set; }
+        public bool ReportTabsVisible { get; set; }
+        public bool ShowDataSourceIcon { get; set; }
     }
 
     public class LayerList : Control

@@ -58,6 +58,7 @@ namespace GrapeCity.ActiveReports
         {
             Multiline = true;
             ReadOnly = true;
+            TabStop = false;
             ScrollBars = ScrollBars.Both;
         }
 
