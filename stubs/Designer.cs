@@ -4,7 +4,6 @@
 // replaces with its own handlers; the layer list holds nothing.
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Design;
 using System.IO;

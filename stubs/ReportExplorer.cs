@@ -1,6 +1,5 @@
 // Stand-in for the report library's report explorer: not the real one. It lists the sections and
 // controls of the designer's report in a tree, anew each time a report is loaded or cleared.
-using System;
 using System.Windows.Forms;
 using System.Xml;
 
