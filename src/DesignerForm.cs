@@ -1409,6 +1409,9 @@ namespace ActiveReports_Designer.Views
                 // The New handler asks about unsaved changes and clears the designer before the
                 // chosen file is loaded.
                 reportDesigner_New(sender, e);
+                // A cancelled save prompt leaves the changed report open.
+                if (reportDesigner.IsDirty)
+                    return;
                 reportDesigner.LoadReport(new FileInfo(dlgOpenFile.FileName));
                 m_folder = Path.GetDirectoryName(dlgOpenFile.FileName);
                 m_CurrentFileName = dlgOpenFile.FileName;
@@ -1517,6 +1520,8 @@ namespace ActiveReports_Designer.Views
 
             m_Timer.Enabled = false;
             reportDesigner_New(sender, e);
+            if (reportDesigner.IsDirty)
+                return;
             reportDesigner.LoadReport(new FileInfo(filename));
             m_folder = Path.GetDirectoryName(filename);
             m_CurrentFileName = filename;

@@ -32,6 +32,13 @@ namespace ActiveReports_Designer.Tests
                 file.DropDownItems["RF3"].PerformClick();
                 Assert.Equal("ActiveReports Designer - " + b, form.Text);
                 Assert.Contains("\"B\"", Ui.Layout(form).Text);
+
+                // Cancel at the save prompt keeps the changed report.
+                Ui.Layout(form).Text += "<!-- changed -->";
+                seen = Ui.Answer("Cancel");
+                file.DropDownItems["RF2"].PerformClick();
+                Assert.Single(seen);
+                Assert.Contains("changed", Ui.Layout(form).Text);
             }
         }
 

@@ -42,6 +42,14 @@ namespace ActiveReports_Designer.Tests
                 Assert.Contains("Opened", Ui.Layout(form).Text);
                 Assert.Equal("ActiveReports Designer - " + report, form.Text);
                 Assert.Equal(report, new regFORM().m_data.rf[1]);
+
+                // Cancel at the save prompt keeps the changed report in place of the chosen one.
+                Ui.Layout(form).Text += "<!-- changed -->";
+                seen = Ui.Answer("Open:" + Ui.Report("other.rpx", "Other"), "Cancel");
+                Ui.MenuItem(form, "&Open").PerformClick();
+                Assert.Equal(2, seen.Count);
+                Assert.Contains("changed", Ui.Layout(form).Text);
+                Assert.Equal("ActiveReports Designer - " + report, form.Text);
             }
         }
 
