@@ -894,7 +894,7 @@ namespace ActiveReports_Designer.Views
         /// </summary>
         /// <param name="report_name"></param>
         /// <returns></returns>
-        private int Report_Type1(String report_name)
+        private int Report_TypeFromName(String report_name)
         {
             string path = Path.GetDirectoryName(report_name);
             string name = Path.GetFileNameWithoutExtension(report_name);
@@ -918,9 +918,9 @@ namespace ActiveReports_Designer.Views
         /// </summary>
         /// <param name="report_name"></param>
         /// <returns></returns>
-        private int Report_Type2(String report_name)
+        private int Report_TypeFromPath(String report_name)
         {
-            int type = Report_Type1(report_name);
+            int type = Report_TypeFromName(report_name);
             // A marker in the file name takes precedence over the folder. Folder-based codes are
             // 11, 22 and 33, so callers can tell the two sources apart.
             if (type != -1)
@@ -945,7 +945,7 @@ namespace ActiveReports_Designer.Views
         /// <returns></returns>
         private String Report_SubName(String report_name)
         {
-            int type = Report_Type1(report_name);
+            int type = Report_TypeFromName(report_name);
             string path = Path.GetDirectoryName(report_name);
             string name = Path.GetFileNameWithoutExtension(report_name);
             string ext = Path.GetExtension(report_name);
@@ -1024,10 +1024,10 @@ namespace ActiveReports_Designer.Views
                 // The type marker decides which subfolders are searched. For example, "abc[s]"
                 // checks the folder itself and then NST, while an unmarked or "-" name checks NST,
                 // NPL, SST and MSC.
-                int ccc = Report_Type1(rpxFilename);
+                int reportType = Report_TypeFromName(rpxFilename);
 
                 //test with NST subfolder
-                if ((ccc == 0) || (ccc == 1) || (ccc == -1))
+                if ((reportType == 0) || (reportType == 1) || (reportType == -1))
                 {
                     path = prefix + "\\NST";
                     filename = Add_Prefix_Suffix(name, path, ".rpx");
@@ -1036,7 +1036,7 @@ namespace ActiveReports_Designer.Views
                 }
 
                 //test with NPL subfolder
-                if ((ccc == 0) || (ccc == 2) || (ccc == -1))
+                if ((reportType == 0) || (reportType == 2) || (reportType == -1))
                 {
                     path = prefix + "\\NPL";
                     filename = Add_Prefix_Suffix(name, path, ".rpx");
@@ -1045,7 +1045,7 @@ namespace ActiveReports_Designer.Views
                 }
 
                 //test with SST subfolder
-                if ((ccc == 0) || (ccc == -3) || (ccc == -1))
+                if ((reportType == 0) || (reportType == -3) || (reportType == -1))
                 {
                     path = prefix + "\\SST";
                     filename = Add_Prefix_Suffix(name, path, ".rpx");
@@ -1054,7 +1054,7 @@ namespace ActiveReports_Designer.Views
                 }
 
                 //test with MSC subfolder
-                if ((ccc == 0) || (ccc == -1))
+                if ((reportType == 0) || (reportType == -1))
                 {
                     path = prefix + "\\MSC";
                     filename = Add_Prefix_Suffix(name, path, ".rpx");
