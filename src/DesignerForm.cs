@@ -552,10 +552,7 @@ namespace ActiveReports_Designer.Views
         {
             // The fixed name means every call with the same arguments returns the same path, so
             // repeated saves overwrite one file.
-            String s = Filename;
-            String t = GetTmpDirectory();
-            String u = Add_Prefix_Suffix(s, t, Ext);
-            return u;
+            return Add_Prefix_Suffix(Filename, GetTmpDirectory(), Ext);
         }
 
         /// <summary>
@@ -896,9 +893,7 @@ namespace ActiveReports_Designer.Views
         /// <returns></returns>
         private int Report_TypeFromName(String report_name)
         {
-            string path = Path.GetDirectoryName(report_name);
             string name = Path.GetFileNameWithoutExtension(report_name);
-            string ext = Path.GetExtension(report_name);
 
             // The checks run in order and the first match wins. A leading '-' overrides any
             // bracket marker, and "[ss]" does not contain "[s]", so the two never collide.
@@ -946,9 +941,7 @@ namespace ActiveReports_Designer.Views
         private String Report_SubName(String report_name)
         {
             int type = Report_TypeFromName(report_name);
-            string path = Path.GetDirectoryName(report_name);
             string name = Path.GetFileNameWithoutExtension(report_name);
-            string ext = Path.GetExtension(report_name);
             String result = report_name;
 
             // Examples: "-Sales" gives "Sales", and "Sales [p]" gives "Sales". Without a marker,
