@@ -1222,17 +1222,17 @@ namespace ActiveReports_Designer.Views
             // The layout is written to DTEMP.XML in the TMP folder and read back into a new
             // SectionReport. The preview therefore runs a separate instance, not the designer's
             // report. The cast assumes a section report.
-            XmlWriter xml = XmlWriter.Create(fn);
-            ((SectionReport)reportDesigner.Report).SaveLayout(xml);
+            XmlWriter writer = XmlWriter.Create(fn);
+            ((SectionReport)reportDesigner.Report).SaveLayout(writer);
             // The writer must be closed before the reader opens the same file, so that the layout
             // is fully flushed.
-            xml.Close();
+            writer.Close();
 
             // create a new report from the xml file
-            XmlReader txt = XmlReader.Create(fn);
+            XmlReader reader = XmlReader.Create(fn);
             var newreport = new GrapeCity.ActiveReports.SectionReport();
-            newreport.LoadLayout(txt);
-            txt.Close();
+            newreport.LoadLayout(reader);
+            reader.Close();
 
             // assign the new report to the viewer and run it
             rpxViewer viewer = new rpxViewer(GetReportsDirectory());
@@ -1541,21 +1541,21 @@ namespace ActiveReports_Designer.Views
 
             // GetCommandLineArgs includes the program path as its first entry. The loop below
             // resets on a token ending in ".exe", so that entry never reaches m_argList.
-            string[] aaa = Environment.GetCommandLineArgs();
+            string[] args = Environment.GetCommandLineArgs();
             DesignerForm dsgn = new DesignerForm();
-            ArrayList temp1 = new ArrayList();
+            ArrayList tokens = new ArrayList();
             String s, ext;
-            foreach (string a in aaa)
+            foreach (string a in args)
             {
                 s = a.Trim().Replace('@', ' ').ToLower();
-                temp1.Add(s);
+                tokens.Add(s);
             }
 
             String t = "";
             // Tokens are joined with spaces until one has an extension, which rebuilds a path the
             // shell split at its spaces. For example, ["designer.exe", "my", "report.rpx"] yields
             // the single entry "my report.rpx".
-            foreach (object a in temp1)
+            foreach (object a in tokens)
             {
                 s = a.ToString().ToLower();
                 if (t.Length > 0) t += " ";
@@ -1574,7 +1574,7 @@ namespace ActiveReports_Designer.Views
                     }
                 }
             }
-            temp1.Clear();
+            tokens.Clear();
 
             //// check for recovery
             if (!dsgn.CheckForRecovery())
